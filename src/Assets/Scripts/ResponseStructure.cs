@@ -1,0 +1,14 @@
+using System.Collections.Generic;
+using UnityEngine;
+
+[System.Serializable]
+public class ResponseStruct
+{
+  public List<QuestionResponse> responses;
+  
+  public ResponseStruct()
+  {
+    responses = new List<QuestionResponse>();
+  }
+
+}

@@ -1,0 +1,8 @@
+using UnityEngine;
+
+public class NewRoundScreenController : MonoBehaviour
+{
+    public void ShowNewRound() {
+        this.gameObject.SetActive(true);
+    }
+}
