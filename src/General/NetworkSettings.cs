@@ -18,3 +18,5 @@ public class NetworkSettings : Singleton<NetworkSettings>
         }
     }
 }
+
+public enum NetworkContext { Local, Prod, Demo }

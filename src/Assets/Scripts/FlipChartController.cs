@@ -83,7 +83,7 @@ public class FlipChartController : MonoBehaviour {
     void Update()
     {
         if (player.user != user)
-            player.Networkuser = user;
+            player.user = user;
         if (this.timer.IsFinished())
         {
             this.timer.Stop();

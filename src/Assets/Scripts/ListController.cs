@@ -4,7 +4,7 @@ using System.Linq;
 using UnityEngine;
 using UnityEngine.EventSystems;
 using UnityEngine.UI;
-using UnityEngine.UI.Extensions.ReorderableList;
+using UnityEngine.UI.Extensions;
 
 public class ListController : MonoBehaviour
 {

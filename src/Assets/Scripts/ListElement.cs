@@ -353,3 +353,5 @@ public class ListElement : MonoBehaviour
         UpdateColor();
     }
 }
+
+public enum ElementState { noError, error }

@@ -42,3 +42,24 @@ public class ConfidenceResponse
         responses = _responses;
     }
 }
+[System.Serializable]
+public class AggregationLogEntry
+{
+    public int page;
+    public User user;
+    public List<string> shownRanking;
+    public float time;
+    public QuestionResponse lastResponse;
+    public float[] shownRankCounter;
+    public float[] receivedRankCounter;
+    public AggregationLogEntry(int _page, User _user, List<string> _shownRanking, float _time, QuestionResponse _lastResponse, float[] _shownRankCounter, float[] _receivedRankCounter)
+    {
+        page = _page;
+        user = _user;
+        shownRanking = _shownRanking;
+        time = _time;
+        lastResponse = _lastResponse;
+        shownRankCounter = _shownRankCounter;
+        receivedRankCounter = _receivedRankCounter;
+    }
+}

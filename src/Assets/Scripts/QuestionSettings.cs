@@ -16,3 +16,5 @@ public class QuestionSettings
     public bool showPoints;
     public RankingType rankingType;
 }
+
+public enum RankingType { top, ordered }

@@ -27,3 +27,7 @@ public class SessionSettings
     public float clipping = .1f;
     public bool feedback = true;
 }
+
+public enum FollowUpQuestionType { none, top, topBot, scaledRanking }
+
+public enum AggregationMechanism { probabilistic, hyperswarm, bootstrapping }
