@@ -10,6 +10,20 @@ public class NetworkHUD : NetworkManagerHUD
         manager = GetComponent<NetworkManager>();
     }
 
+    void OnGUI()
+    {
+        if (!NetworkClient.isConnected && !NetworkServer.active)
+        {
+            StartButtons();
+        }
+        else
+        {
+            StatusLabels();
+        }
+
+        StopButtons();
+    }
+
     void StartButtons()
     {
         if (!NetworkClient.active)

@@ -199,6 +199,7 @@ public class GameStateInterface : NetworkBehaviour
     public void AddConfidence(ConfidenceResponse confidence)
     {
         confidenceResponses.Add(confidence);
+        saveNextFrame = true;
     }
     
     /// <summary>

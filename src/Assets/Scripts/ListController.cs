@@ -169,12 +169,8 @@ public class ListController : MonoBehaviour
     // Update is called once per frame
     void Update()
     {
+        currentOrder = GetCurrentOrder();
         MaybeLogMove();
-        currentOrder = (
-            from o in GetComponentsInChildren<ListElement>()
-            .ToList()
-            select o.name
-            ).ToList();
         if(framesToNotAnimate > 0)
         {
             framesToNotAnimate--;
@@ -349,7 +345,11 @@ public class ListController : MonoBehaviour
 
     public List<string> GetCurrentOrder()
     {
-        return currentOrder;
+        return (
+            from o in GetComponentsInChildren<ListElement>()
+            .ToList()
+            select o.name
+            ).ToList();
     }
 
     public List<ListElement> GetListElements()
