@@ -63,7 +63,30 @@ public class Host
         network.gameStateInterfacePrefab = gameState;
         manager.AddComponent<NetworkHUD>();
         manager.SetActive(true);
-        Root("Audio Source").AddComponent<AudioSource>().gameObject.SetActive(true);
+        var audioSource = Root("Audio Source").AddComponent<AudioSource>();
+        audioSource.gameObject.SetActive(true);
+
+        var settings = Root("Network Settings");
+        settings.AddComponent<NetworkSettings>().context = NetworkContext.Local;
+        settings.SetActive(true);
+        var status = Root("Connection Status");
+        status.AddComponent<ConnectionStatusController>().secondsBetweenConnectionAttempts = 5;
+        status.AddComponent<Animation>();
+        Text("Status Text", status.transform);
+        status.SetActive(true);
+        var connectingBar = Root("Connecting Bar");
+        connectingBar.AddComponent<ConnectingBarController>();
+        Text("Connecting Text", connectingBar.transform, "Connecting to the server...");
+        connectingBar.SetActive(true);
+        var muteButton = Root("Mute Button");
+        var mute = muteButton.AddComponent<MuteButton>();
+        mute.text = Text("Sound", muteButton.transform, "Sound");
+        mute.bell = Make("Bell", muteButton.transform).AddComponent<Image>();
+        mute.cross = Make("Cross", muteButton.transform).AddComponent<Image>();
+        mute.audioSource = audioSource;
+        mute.mutedColor = new Color(0.5f, 0.5f, 0.5f);
+        named["Mute Button"] = muteButton;
+        muteButton.SetActive(true);
     }
 
     public string Run(string line)
@@ -81,6 +104,7 @@ public class Host
                 case "load": return Load(words[1], string.Join(" ", words.Skip(2)));
                 case "upload": uploader.uploadNextFrame = true; PlayerLoop.RunFrame(); return "";
                 case "hud": return Hud(rest);
+                case "address": return TypeAddress(rest);
                 case "type": named["Name Field"].GetComponent<TMP_InputField>().text = rest; return "";
                 case "click": return Click(rest);
                 case "drag": return DragTile(allButLast, int.Parse(last));
@@ -104,6 +128,8 @@ public class Host
         {
             case "uploader": LoadUploader(file); return "";
             case "participant": LoadParticipant(); return "";
+            case "moderator": LoadModerator(); return "";
+            case "tester": LoadTester(); return "";
             default: return "unknown scene: " + scene;
         }
     }
@@ -218,6 +244,37 @@ public class Host
         profile.SetActive(true);
     }
 
+    // The moderator's and the tester's players take no rankings.
+    void LoadModerator()
+    {
+        network.playerPrefab.GetComponent<Player>().inactive = true;
+        var detail = Make("Question Detail", resources);
+        detail.AddComponent<QuestionDetailViewController>();
+        Text("Question Text", detail.transform);
+        var details = Make("Details", detail.transform).transform;
+        foreach (var field in new[] { "Question ID", "Round ID", "Page", "Responses" })
+            Text("Value", Make(field, details).transform);
+
+        var root = Root("Moderator");
+        var moderator = root.AddComponent<ModeratorController>();
+        moderator.network = network;
+        moderator.questionDetailViewPrefab = detail;
+        moderator.listContentParent = Make("List Content", root.transform).transform;
+        moderator.subheader = Text("Subheader", root.transform);
+        root.SetActive(true);
+    }
+
+    void LoadTester()
+    {
+        network.playerPrefab.GetComponent<Player>().inactive = true;
+        var root = Root("Aggregation Tester");
+        var tester = root.AddComponent<AggregationTester>();
+        tester.numUsers = 10;
+        tester.n = network;
+        root.AddComponent<GameSpeedController>();
+        root.SetActive(true);
+    }
+
     FollowUpQuestionController FollowUpQuestion(string name, Transform parent)
     {
         var question = Make(name, parent, false).AddComponent<FollowUpQuestionController>();
@@ -234,6 +291,16 @@ public class Host
         GUILayout.clicked = label;
         PlayerLoop.RunFrame();
         return GUILayout.drawn.Contains("[" + label + "]") ? "" : "no HUD button: " + label;
+    }
+
+    // Types into the HUD's address field, which shows while no client or server runs.
+    string TypeAddress(string address)
+    {
+        GUILayout.typed = address;
+        PlayerLoop.RunFrame();
+        bool shown = GUILayout.typed == null;
+        GUILayout.typed = null;
+        return shown ? "" : "the address field is not shown";
     }
 
     string Click(string name)

@@ -1,6 +1,9 @@
 using System;
 using System.IO;
+using System.Linq;
 using Mirror;
+using Newtonsoft.Json.Linq;
+using UnityEngine;
 using UnityEngine.LowLevel;
 using Xunit;
 
@@ -22,9 +25,28 @@ public abstract class EngineTest
         PlayerLoop.Reset();
     }
 
-    protected static void RunFrames(int count)
+    protected void StoreQuestionSet(string json) => File.WriteAllText(databaseFile, "{ \"questionSet\": " + json + " }");
+
+    protected JToken Stored(string path) => JObject.Parse(File.ReadAllText(databaseFile)).SelectToken(path);
+}
+
+/// <summary>
+/// Tests that drive the example host's commands.
+/// </summary>
+public abstract class HostTest : EngineTest
+{
+    protected static readonly string samplePath = Path.Combine(AppContext.BaseDirectory, "sample-questions.json");
+    protected static readonly string testerSetPath = Path.Combine(AppContext.BaseDirectory, "tester-questions.json");
+    readonly Host host;
+
+    protected HostTest()
     {
-        for (int i = 0; i < count; i++)
-            PlayerLoop.RunFrame();
+        host = new Host();
     }
+
+    protected string Run(params string[] commands) => string.Join("\n", commands.Select(host.Run).Where(o => o != ""));
+
+    protected static T Find<T>(string name) => GameObject.Find(name).GetComponent<T>();
+
+    protected static GameStateInterface GameState => Find<GameStateInterface>("GameStateInterface(Clone)");
 }

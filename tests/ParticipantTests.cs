@@ -11,26 +11,8 @@ using Xunit;
 /// <summary>
 /// A participant's session, driven through the example host's commands.
 /// </summary>
-public class ParticipantTests : EngineTest
+public class ParticipantTests : HostTest
 {
-    static readonly string samplePath = Path.Combine(AppContext.BaseDirectory, "sample-questions.json");
-    readonly Host host;
-
-    public ParticipantTests()
-    {
-        host = new Host();
-    }
-
-    string Run(params string[] commands) => string.Join("\n", commands.Select(host.Run).Where(o => o != ""));
-
-    void StoreQuestionSet(string json) => File.WriteAllText(databaseFile, "{ \"questionSet\": " + json + " }");
-
-    JToken Stored(string path) => JObject.Parse(File.ReadAllText(databaseFile)).SelectToken(path);
-
-    static T Find<T>(string name) => GameObject.Find(name).GetComponent<T>();
-
-    static GameStateInterface GameState => Find<GameStateInterface>("GameStateInterface(Clone)");
-
     static List<string> Tiles => Find<ListController>("FlipChart Scroll View").GetCurrentOrder();
 
     // Logs in, watches the tutorial, begins and gets started on page 0 (two moves allowed).
