@@ -1,4 +1,5 @@
 using System;
+using System.Collections.Generic;
 using System.IO;
 using System.Linq;
 using Mirror;
@@ -28,6 +29,18 @@ public abstract class EngineTest
     protected void StoreQuestionSet(string json) => File.WriteAllText(databaseFile, "{ \"questionSet\": " + json + " }");
 
     protected JToken Stored(string path) => JObject.Parse(File.ReadAllText(databaseFile)).SelectToken(path);
+
+    protected static Question Question(string text, params string[] items) =>
+        new Question { settings = new QuestionSettings { text = text, flipsPerRound = new List<int> { 2, 2 }, objects = items.ToList() } };
+
+    // A game state on a running server, its pages built from the settings.
+    protected static GameStateInterface StartGameState(SessionSettings settings)
+    {
+        new GameObject("Network Manager").AddComponent<NetworkManager>().StartServer();
+        var gameState = new GameObject("GameStateInterface").AddComponent<GameStateInterface>();
+        gameState.SetQuestionQueue(new PageQueue(settings));
+        return gameState;
+    }
 }
 
 /// <summary>
