@@ -4,7 +4,6 @@
 // stays connecting (there is no transport to another process). Every connection owns its spawned player.
 using System;
 using System.Collections.Generic;
-using System.Linq;
 using UnityEngine;
 
 namespace Mirror

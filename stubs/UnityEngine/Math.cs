@@ -14,7 +14,6 @@ namespace UnityEngine
         }
 
         public static implicit operator Vector3(Vector2 v) => new Vector3(v.x, v.y);
-        public override string ToString() => $"({x}, {y})";
     }
 
     public struct Vector3
@@ -34,7 +33,6 @@ namespace UnityEngine
         public static Vector3 operator -(Vector3 a, Vector3 b) => new Vector3(a.x - b.x, a.y - b.y, a.z - b.z);
         public static Vector3 operator *(Vector3 a, float d) => new Vector3(a.x * d, a.y * d, a.z * d);
         public static implicit operator Vector2(Vector3 v) => new Vector2(v.x, v.y);
-        public override string ToString() => $"({x}, {y}, {z})";
     }
 
     public struct Quaternion
@@ -88,7 +86,6 @@ namespace UnityEngine
     public static class Mathf
     {
         public static int Min(int a, int b) => System.Math.Min(a, b);
-        public static float Min(float a, float b) => System.Math.Min(a, b);
         public static int Max(int a, int b) => System.Math.Max(a, b);
         public static float Max(float a, float b) => System.Math.Max(a, b);
         public static int Abs(int value) => System.Math.Abs(value);
@@ -105,9 +102,8 @@ namespace UnityEngine
     {
         static readonly System.Random generator = new System.Random();
 
-        // The max is excluded for ints, as in Unity.
+        // The max is excluded, as in Unity.
         public static int Range(int min, int max) => max <= min ? min : generator.Next(min, max);
-        public static float Range(float min, float max) => min + (float)generator.NextDouble() * (max - min);
         public static float value => (float)generator.NextDouble();
     }
 }

@@ -318,8 +318,6 @@ namespace UnityEngine
 
         public int childCount => children.Count;
 
-        public Transform GetChild(int index) => children[index];
-
         List<Transform> Siblings => parentTransform != null ? parentTransform.children : PlayerLoop.roots;
 
         public void SetParent(Transform newParent, bool worldPositionStays = true)
