@@ -14,7 +14,7 @@ using Xunit;
 /// <summary>
 /// Each test starts from an empty scene, no network and a Firebase file of its own.
 /// </summary>
-public abstract class EngineTest
+public abstract class EngineTest : IDisposable
 {
     protected readonly string databaseFile = Path.Combine(Path.GetTempPath(), "flipchart-test-" + Guid.NewGuid() + ".json");
 
@@ -25,6 +25,8 @@ public abstract class EngineTest
         NetworkServer.Shutdown();
         PlayerLoop.Reset();
     }
+
+    public void Dispose() => File.Delete(databaseFile);
 
     protected void StoreQuestionSet(string json) => File.WriteAllText(databaseFile, "{ \"questionSet\": " + json + " }");
 
