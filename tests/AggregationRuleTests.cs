@@ -19,8 +19,6 @@ public class AggregationRuleTests : EngineTest
     static QuestionResponse Response(int page, List<string> final, List<string> previous = null, List<string> moved = null, int movesAllotted = 2) =>
         new QuestionResponse(page, new User { username = "U" }, final, final, previous ?? new List<string>(), moved ?? new List<string>(), movesAllotted);
 
-    static List<string> Items(string items) => items.Split(' ').ToList();
-
     [Theory]
     [InlineData(false, "P R P R", "0 0 1 1")]
     [InlineData(true, "P P R R", "0 1 0 1")]

@@ -9,8 +9,6 @@ using Xunit;
 /// </summary>
 public class ComponentRuleTests : EngineTest
 {
-    static List<string> Items(string items) => items.Split(' ').ToList();
-
     [Fact]
     public void SanitizedRankingDropsDuplicatesAndUnknownItemsAndAppendsMissingOnes()
     {

@@ -32,6 +32,8 @@ public abstract class EngineTest : IDisposable
 
     protected JToken Stored(string path) => JObject.Parse(File.ReadAllText(databaseFile)).SelectToken(path);
 
+    protected static List<string> Items(string items) => items.Split(' ').ToList();
+
     protected static Question Question(string text, params string[] items) =>
         new Question { settings = new QuestionSettings { text = text, flipsPerRound = new List<int> { 2, 2 }, objects = items.ToList() } };
 

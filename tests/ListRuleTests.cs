@@ -1,5 +1,3 @@
-using System.Collections.Generic;
-using System.Linq;
 using TMPro;
 using Xunit;
 
@@ -17,8 +15,6 @@ public class ListRuleTests : HostTest
         list = Find<ListController>("FlipChart Scroll View");
         counter = Find<CounterController>("Move Counter");
     }
-
-    static List<string> Items(string items) => items.Split(' ').ToList();
 
     void LoadList(bool useFlips, int limit)
     {

@@ -97,20 +97,19 @@ namespace UnityEngine
         {
             foreach (var root in PlayerLoop.roots.ToList())
             {
-                var found = root.gameObject.FindActive(name);
+                var found = root.gameObject.activeInHierarchy ? root.gameObject.FindActive(name) : null;
                 if (found != null)
                     return found;
             }
             return null;
         }
 
+        // Below an active object, an object is active in the hierarchy when it is active itself.
         GameObject FindActive(string name)
         {
-            if (!activeInHierarchy)
-                return null;
             if (this.name == name)
                 return this;
-            return transform.children.Select(c => c.gameObject.FindActive(name)).FirstOrDefault(g => g != null);
+            return transform.children.Where(c => c.gameObject.active).Select(c => c.gameObject.FindActive(name)).FirstOrDefault(g => g != null);
         }
 
         public void SetActive(bool value)
@@ -197,17 +196,17 @@ namespace UnityEngine
         public T[] GetComponentsInChildren<T>()
         {
             var found = new List<T>();
-            Collect(found);
+            if (activeInHierarchy)
+                Collect(found);
             return found.ToArray();
         }
 
         void Collect<T>(List<T> found)
         {
-            if (!activeInHierarchy)
-                return;
             found.AddRange(components.OfType<T>());
             foreach (var child in transform.children)
-                child.gameObject.Collect(found);
+                if (child.gameObject.active)
+                    child.gameObject.Collect(found);
         }
 
         public T GetComponentInParent<T>()
