@@ -344,7 +344,7 @@ public class Host
         target.GetComponent<IEndDragHandler>()?.OnEndDrag(pointer);
     }
 
-    // The active texts in hierarchy order, the tiles of each list, the active buttons and what OnGUI drew.
+    // The active texts in hierarchy order, the tiles of each list, the active buttons, the sound and what OnGUI drew.
     string Show()
     {
         var lines = new List<string>();
@@ -354,6 +354,7 @@ public class Host
         foreach (var list in Object.FindObjectsOfType<ListController>())
             lines.Add("tiles in " + list.name + ": " + string.Join(" | ", list.GetCurrentOrder()));
         lines.Add("buttons: " + string.Join(", ", Object.FindObjectsOfType<Button>().Select(b => b.name + (b.interactable ? "" : " (not interactable)"))));
+        lines.Add("sound: " + (GameObject.Find("Audio Source").GetComponent<AudioSource>().mute ? "muted" : "on"));
         lines.Add("gui: " + string.Join(" ", GUILayout.drawn));
         return string.Join("\n", lines);
     }

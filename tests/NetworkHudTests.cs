@@ -33,13 +33,12 @@ public class NetworkHudTests : HostTest
     [Fact]
     public void TheMuteButtonMutesAndUnmutesTheAudio()
     {
-        var audio = Find<AudioSource>("Audio Source");
         Run("frames 1", "click Mute Button");
-        Assert.True(audio.mute);
+        Assert.Contains("\nsound: muted\n", Run("show"));
         Assert.NotNull(GameObject.Find("Cross"));
 
         Run("click Mute Button");
-        Assert.False(audio.mute);
+        Assert.Contains("\nsound: on\n", Run("show"));
         Assert.Null(GameObject.Find("Cross"));
     }
 }
