@@ -1,5 +1,6 @@
 using System.Collections.Generic;
 using System.Linq;
+using System.Threading.Tasks;
 using Xunit;
 
 /// <summary>
@@ -71,15 +72,33 @@ public class AggregationRuleTests : EngineTest
         Assert.Equal(2, gameState.activePageID);
     }
 
-    [Fact]
-    public void ProbabilisticRankingIsAPermutationOfThePagesItems()
+    // Clipping everything leaves no weight to draw by, so the items are drawn at random from those not yet chosen.
+    [Theory]
+    [InlineData(0.1f)]
+    [InlineData(1f)]
+    public void ProbabilisticRankingIsAPermutationOfThePagesItems(float clipping)
     {
-        var gameState = StartGameState(TwoQuestions());
+        var settings = TwoQuestions();
+        settings.clipping = clipping;
+        var gameState = StartGameState(settings);
         gameState.AddResponse(Response(0, Items("A B C")), null);
         gameState.AddResponse(Response(0, Items("C A B")), null);
 
         for (int i = 0; i < 50; i++)
             Assert.Equal(Items("A B C"), gameState.GetPageRanking(2, new User { username = "V" + i }).OrderBy(o => o));
+    }
+
+    [Fact]
+    public void BootstrappingFromTheUsersOwnResponseAloneGivesTheirRanking()
+    {
+        var gameState = StartGameState(TwoQuestions(AggregationMechanism.bootstrapping));
+        var response = Response(0, Items("C A B"));
+        gameState.AddResponse(response, null);
+
+        var ranking = Task.Run(() => gameState.GetBootstrappedRanking(2, response.user));
+
+        Assert.True(ranking.Wait(5000), "the bootstrap never ends");
+        Assert.Equal(Items("C A B"), ranking.Result);
     }
 
     [Theory]

@@ -40,6 +40,7 @@ public class ModeratorAndTesterTests : HostTest
         var biases = Regex.Matches(log.ToString(), @"Calculated bias: (\S+)").Select(m => float.Parse(m.Groups[1].Value)).ToList();
         Assert.Equal(5, biases.Count);
         Assert.All(biases, bias => Assert.InRange(bias, 0f, 2f));
+        Assert.DoesNotContain("Exception", log.ToString());
     }
 
     [Fact]

@@ -2,6 +2,8 @@ using Mirror;
 using Newtonsoft.Json;
 using System;
 using System.Collections.Generic;
+using System.Threading;
+using System.Threading.Tasks;
 using Tamarin.Common;
 using Tamarin.FirebaseX;
 using UI;
@@ -19,7 +21,7 @@ public class FixedTimeCheckIn
 
     public bool ShouldCheckIn()
     {
-        return (DateTime.UtcNow - this.lastCheckIn).Seconds > this.secondsToCheckIn;
+        return (DateTime.UtcNow - this.lastCheckIn).TotalSeconds > this.secondsToCheckIn;
     }
 
     public void Reset()
@@ -53,6 +55,9 @@ public class DatabaseAccessor : NetworkBehaviour
 
     FixedTimeCheckIn fixedCheckIn = new FixedTimeCheckIn();
 
+    // One read, modify and write of the responses at a time, so that no response overwrites another.
+    static readonly SemaphoreSlim responsesLock = new SemaphoreSlim(1, 1);
+
     [SerializeField]
     private bool isModerator = false;
     public void Init()
@@ -79,7 +84,7 @@ public class DatabaseAccessor : NetworkBehaviour
         Debug.Log("FIREBASE INITIALIZED EVENT");
         try
         {
-            this.GetQuestionSet();
+            await this.GetQuestionSet();
         }
         catch
         {
@@ -108,13 +113,21 @@ public class DatabaseAccessor : NetworkBehaviour
         await this.firebase.database.SetRawAsync("users/" + this.user.username, this.user);
     }
 
-    public bool UploadQuestionSet(SessionSettings questionSet)
+    public async Task<bool> UploadQuestionSet(SessionSettings questionSet)
     {
         string jsonString = JsonUtility.ToJson(questionSet);
 
         Debug.Log("Adding question object data: " + jsonString);
 
-        this.firebase.database.SetRawAsync("questionSet/", questionSet);
+        try
+        {
+            await this.firebase.database.SetRawAsync("questionSet/", questionSet);
+        }
+        catch (Exception e)
+        {
+            Debug.LogError("Error Pushing Questions: " + e.Message);
+            return false;
+        }
 
         Debug.Log("Pushed");
 
@@ -140,23 +153,31 @@ public class DatabaseAccessor : NetworkBehaviour
 
     public async void PostResponse(QuestionResponse userResponse, Question question)
     {
-        var oldResponseString = await this.firebase.database.QueryAsync("responses/" + question.settings.text);
-        Debug.Log(oldResponseString);
+        await responsesLock.WaitAsync();
+        try
+        {
+            var oldResponseString = await this.firebase.database.QueryAsync("responses/" + question.settings.text);
+            Debug.Log(oldResponseString);
 
-        ResponseStruct responses;
-        if (oldResponseString == null) {
-            responses = new ResponseStruct();
-        } else {
-            responses = JsonConvert.DeserializeObject<ResponseStruct>(oldResponseString);
+            ResponseStruct responses;
+            if (oldResponseString == null) {
+                responses = new ResponseStruct();
+            } else {
+                responses = JsonConvert.DeserializeObject<ResponseStruct>(oldResponseString);
+            }
+            responses.responses.Add(userResponse);
+
+            Debug.Log(string.Format("Adding question object data: {0}", responses.responses));
+            await this.firebase.database.SetRawAsync("responses/" + question.settings.text + "/", responses);
+            Debug.Log(string.Format("Adding question object data: {0}", responses));
         }
-        responses.responses.Add(userResponse);
-
-        Debug.Log(string.Format("Adding question object data: {0}", responses.responses));
-        await this.firebase.database.SetRawAsync("responses/" + question.settings.text + "/", responses);
-        Debug.Log(string.Format("Adding question object data: {0}", responses));
+        finally
+        {
+            responsesLock.Release();
+        }
     }
 
-    public async void GetQuestionSet()
+    public async Task GetQuestionSet()
     {
         var questionString = await this.firebase.database.QueryAsync("questionSet");
         Debug.Log("Received Questions: " + questionString);

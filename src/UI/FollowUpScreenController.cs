@@ -11,11 +11,14 @@ public class FollowUpScreenController : MonoBehaviour
     public RectTransform flipchartView;
     public ReorderableList reorderableList;
     public RectTransform initialFlipChartView;
+    float initialFlipChartHeight, initialQuestionHeight;
 
     string followUpText;
     void OnEnable()
     {
         initialFlipChartView = flipchartView;
+        initialFlipChartHeight = flipchartView.rect.height;
+        initialQuestionHeight = questionContainer.rect.height;
         followUpText = transform.parent.GetComponent<FlipChartController>().gameState.sessionSettings.followUpText;
     }
 
@@ -52,6 +55,8 @@ public class FollowUpScreenController : MonoBehaviour
 
     public void ResetView()
     {
+        flipchartView.SetSizeWithCurrentAnchors(RectTransform.Axis.Vertical, initialFlipChartHeight);
+        questionContainer.SetSizeWithCurrentAnchors(RectTransform.Axis.Vertical, initialQuestionHeight);
         reorderableList.IsDraggable=true;
     }
 

@@ -337,13 +337,12 @@ public class GameStateInterface : NetworkBehaviour
                 var user = players.Find(o => r.con.clientOwnedObjects.Contains(o.netIdentity));
                 Debug.Log($"Found player: {user}");
                 user.TargetHandleAggregatedRanking(ranking, r.page);
-                if (pageRounds[r.page] > 0) AddShownRanking(ranking, r.page, r.user);
-                
                 aggregationQueue.ResolveRequest(r, ranking);
+                if (pageRounds[r.page] > 0) AddShownRanking(ranking, r.page, r.user);
             }
-            catch
+            catch (Exception e)
             {
-                Debug.LogWarning($"Warning: could not find player: {r.user.username} in list of connected users.");
+                Debug.LogWarning($"Warning: could not send the ranking to player: {r.user.username}: {e.Message}");
             }
            
         }
@@ -458,8 +457,8 @@ public class GameStateInterface : NetworkBehaviour
         for (int i = 0; i < numBootstrappedResponses; i++)
         {
             var selectedIndex = Random.Range(0, allResponses.Count);
-            // If the user was selected, try again
-            if (selectedIndex == userResponseIndex)
+            // If the user was selected, try again, unless theirs is the only response
+            if (selectedIndex == userResponseIndex && allResponses.Count > 1)
             {
                 i--;
                 continue;
@@ -509,7 +508,7 @@ public class GameStateInterface : NetworkBehaviour
         {
             Debug.LogWarning("Weights equal 0");
             LogWeightSelectionError(weights, user, itemIDsChosen);
-            return Random.Range(0, weights.Length - 1);
+            return Enumerable.Range(0, weights.Length).Except(itemIDsChosen).OrderBy(o => Random.value).First();
         }
 
         float sumOfWeights = 0;
@@ -532,7 +531,7 @@ public class GameStateInterface : NetworkBehaviour
 
         Debug.LogWarning("Item not chosen!");
         LogWeightSelectionError(weights, user, itemIDsChosen);
-        return Random.Range(0, weights.Length - 1);
+        return Enumerable.Range(0, weights.Length).Except(itemIDsChosen).OrderBy(o => Random.value).First();
     }
 
     public List<int> GetRanksToAggregate(List<int> rankOrder, int currentRankIndex)

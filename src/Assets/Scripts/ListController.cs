@@ -300,7 +300,7 @@ public class ListController : MonoBehaviour
         }
 
         ScrollRect scroll = GetComponentInParent<ScrollRect>();
-        RectTransform parentRect =  GetComponentInParent<RectTransform>();
+        RectTransform parentRect =  transform.parent.GetComponent<RectTransform>();
         RectTransform childRect = GetComponent<RectTransform>();
         if (numNewFlips > 0)
         {

@@ -27,6 +27,7 @@ public class AggregationTester : MonoBehaviour
 
     void Start()
     {
+        FindGameState();
         ResetTrial();
     }
 
@@ -39,7 +40,7 @@ public class AggregationTester : MonoBehaviour
 
     void MaybeResetGameState()
     {
-        gameState.SetQuestionQueue(gameState.pageQueue);
+        if (gameState != null) gameState.SetQuestionQueue(gameState.pageQueue);
     }
 
     void CreateUsers()
