@@ -1,6 +1,6 @@
 using System.Collections.Generic;
 using System.Linq;
-using System.Threading.Tasks;
+using System.Threading;
 using Xunit;
 
 /// <summary>
@@ -95,10 +95,12 @@ public class AggregationRuleTests : EngineTest
         var response = Response(0, Items("C A B"));
         gameState.AddResponse(response, null);
 
-        var ranking = Task.Run(() => gameState.GetBootstrappedRanking(2, response.user));
+        List<string> ranking = null;
+        var bootstrap = new Thread(() => ranking = gameState.GetBootstrappedRanking(2, response.user)) { IsBackground = true };
+        bootstrap.Start();
 
-        Assert.True(ranking.Wait(5000), "the bootstrap never ends");
-        Assert.Equal(Items("C A B"), ranking.Result);
+        Assert.True(bootstrap.Join(5000), "the bootstrap never ends");
+        Assert.Equal(Items("C A B"), ranking);
     }
 
     [Theory]
