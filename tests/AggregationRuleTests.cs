@@ -154,7 +154,7 @@ public class AggregationRuleTests : EngineTest
     [Fact]
     public void RequestQueueServesOnlyRequestsUpToTheActivePage()
     {
-        var queue = new AggregagtionRequestQueue();
+        var queue = new AggregationRequestQueue();
         var requests = Enumerable.Range(1, 3).Select(page => new AggregationRequest(new User(), page, null)).ToList();
         requests.ForEach(queue.AddRequestToQueue);
 

@@ -19,7 +19,7 @@ public class AggregationRequest
 /// <summary>
 /// A data structure to manage results from player input to send to the server
 /// </summary>
-public class AggregagtionRequestQueue
+public class AggregationRequestQueue
 {
     List<AggregationRequest> requests = new List<AggregationRequest>();
     List<AggregationRequest> completedRequests = new List<AggregationRequest>();

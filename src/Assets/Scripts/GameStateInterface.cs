@@ -39,7 +39,7 @@ public class GameStateInterface : NetworkBehaviour
     
     // Responses
 
-    private AggregagtionRequestQueue aggregationQueue = new AggregagtionRequestQueue();
+    private AggregationRequestQueue aggregationQueue = new AggregationRequestQueue();
     private List<QuestionResponse> questionResponses = new List<QuestionResponse>();
     private List<ConfidenceResponse> confidenceResponses = new List<ConfidenceResponse>();
     private List<AggregationLogEntry> aggregationLog = new List<AggregationLogEntry>();
