@@ -53,11 +53,11 @@ public class PageQueue : ScriptableObject
         }
     }
     
-    private void AddPageToQueue(Question q, int round, bool r)
+    private void AddPageToQueue(Question q, int round, bool isReady)
     {
         questions.Add(q);
         rounds.Add(round);
-        ready.Add(r);
+        ready.Add(isReady);
     }
     public (Question, int, bool) GetPageFromQueue(int queueID)
     {
