@@ -69,8 +69,7 @@ public class DatabaseAccessor : NetworkBehaviour
 
     void Update()
     {
-        var result = this.fixedCheckIn.ShouldCheckIn();
-        if (result && this.hasLoggedUsername)
+        if (this.fixedCheckIn.ShouldCheckIn() && this.hasLoggedUsername)
         {
             this.UpdateUserInFirebase();
             this.fixedCheckIn.Reset();
@@ -181,7 +180,6 @@ public class DatabaseAccessor : NetworkBehaviour
     {
         var questionString = await this.firebase.database.QueryAsync("questionSet");
         Debug.Log("Received Questions: " + questionString);
-        var jObj = (Newtonsoft.Json.Linq.JObject)JsonConvert.DeserializeObject(questionString);
         qSet = JsonConvert.DeserializeObject<SessionSettings>(questionString);
 
         PageQueue pq = new PageQueue(this.qSet);

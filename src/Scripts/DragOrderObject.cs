@@ -23,8 +23,6 @@ public class DragOrderObject : MonoBehaviour, IPointerEnterHandler, IBeginDragHa
     {
         this.listController = GetComponentInParent<ListController>();
         this.container = GetComponentInParent<DragOrderContainer>();
-
-        var hh = GetComponent<RectTransform>().rect.height / 2f;
     }
 
     public void OnBeginDrag(PointerEventData eventData)

@@ -38,7 +38,7 @@ public class FollowUpQuestionController : MonoBehaviour
 
     public float GetAnswer()
     {
-        return (float)slider.value;
+        return slider.value;
     }
 
     public void Reset()

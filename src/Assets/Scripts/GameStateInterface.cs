@@ -207,9 +207,8 @@ public class GameStateInterface : NetworkBehaviour
     /// </summary>
     public int GetCounterIndexFromRank(int page, int rank, int objectID)
     {
-        var rankingLength = (int)Mathf.Sqrt((float)receivedRankCounter[page].Length);
-        var counterIndex = rank * rankingLength + objectID;
-        return counterIndex;
+        var rankingLength = (int)Mathf.Sqrt(receivedRankCounter[page].Length);
+        return rank * rankingLength + objectID;
     }    
     
     
@@ -267,18 +266,18 @@ public class GameStateInterface : NetworkBehaviour
                         // Scaling convictions
                         if (response.itemsMoved.Contains(item))
                         {
-                            convictions[rankIndex] += (float) 2 * 1 / 3;
-                            convictions[previousRoundIndex] += (float) 1 / 3;
+                            convictions[rankIndex] += 2f / 3;
+                            convictions[previousRoundIndex] += 1f / 3;
                         }
                         else if (response.totalMovesAllotted == response.itemsMoved.Count)
                         {
-                            convictions[rankIndex] += (float) 1 / 3;
-                            convictions[previousRoundIndex] += (float) 2 * 1 / 3;
+                            convictions[rankIndex] += 1f / 3;
+                            convictions[previousRoundIndex] += 2f / 3;
                         }
                         else
                         {
-                            convictions[rankIndex] += (float) 1 / 2;
-                            convictions[previousRoundIndex] += (float) 1 / 2;
+                            convictions[rankIndex] += 1f / 2;
+                            convictions[previousRoundIndex] += 1f / 2;
                         }
                     }
                 }
@@ -358,7 +357,7 @@ public class GameStateInterface : NetworkBehaviour
 
         for (int rank = 0; rank < shownRanking.Count; rank++)
         {
-            shownRankCounter[page][GetCounterIndexFromString(shownRanking[rank], rank, page)] += (float) 1;
+            shownRankCounter[page][GetCounterIndexFromString(shownRanking[rank], rank, page)] += 1;
         }
 
         // Uses the last round in which the users saw this question.
@@ -549,7 +548,7 @@ public class GameStateInterface : NetworkBehaviour
         float sum = 0;
         for (var i = 0; i < a.Length; i++) sum += a[i];
         if (sum == 0) sum = 1;
-        for (var i = 0; i < a.Length; i++) freq[i] = (float)a[i] / sum;
+        for (var i = 0; i < a.Length; i++) freq[i] = a[i] / sum;
 
         return freq;
     }

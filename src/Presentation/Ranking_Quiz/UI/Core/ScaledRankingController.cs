@@ -50,7 +50,7 @@ public class ScaledRankingController : MonoBehaviour
                     || (i == listElements.Count - 1) // freeze the last element
                     || ((i % 2 == 0) && (i != listElements.Count -2))); // freeze every other element
 
-            var fracRank = (float)i / (float)(listElements.Count - 1);
+            var fracRank = (float)i / (listElements.Count - 1);
             GameObject newSlider = CreateSlider(freeze, listElements[i].gameObject, fracRank);
             this.sliders.Add(newSlider);
         }
