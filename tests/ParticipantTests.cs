@@ -115,7 +115,7 @@ public class ParticipantTests : HostTest
         var shown = GameState.shownRankCounter[1];
         var swarm = items.Select((_, rank) => items[items.FindIndex(item => shown[rank * items.Count + items.IndexOf(item)] == 1)]);
         Assert.Equal(swarm, Tiles);
-        int moves = (Find<GroupCursorController>("Group Cursor").trajectoryQueue.trajectory.Count - 2) / 8;
+        int moves = (Find<GroupCursorController>("Group Cursor").trajectoryQueue.trajectory.Count - 2) / GroupCursorController.waypointsPerMove;
         Assert.True(moves >= 2);
         Assert.Equal((moves + 1) / 2, Find<CounterController>("Move Counter").maxFlips);
         Assert.Equal("", Run("click Get Started"));

@@ -18,7 +18,7 @@ public class TrajectoryQueue
 /// </summary>
 public class GroupCursorController : MonoBehaviour
 {
-    const int waypointsPerMove = 8;
+    public const int waypointsPerMove = 8;
 
     public float waypointsPerSecond = 16f;
     public CursorMode mode;

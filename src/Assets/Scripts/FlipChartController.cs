@@ -449,7 +449,7 @@ public class FlipChartController : MonoBehaviour {
         if (this.gameState.sessionSettings.useFlips)
             instructionController.SetPolledInstructions2(-1, this.flipsAvailable);
         else
-            instructionController.SetPolledInstructions2((groupCursor.trajectoryQueue.trajectory.Count - 2) / 8, 
+            instructionController.SetPolledInstructions2((groupCursor.trajectoryQueue.trajectory.Count - 2) / GroupCursorController.waypointsPerMove, 
                                                          this.flipsAvailable);
     }
 
