@@ -493,6 +493,11 @@ public class GameStateInterface : NetworkBehaviour
         Debug.LogWarning($"This is unexpected: {weights}, user: {user.username}, chosen items: {DebugLogUtils.ListToItemizedString(itemIDsChosen)}, ");
     }
     
+    private int GetRandomUnchosenIndex(int numItems, List<int> itemIDsChosen)
+    {
+        return Enumerable.Range(0, numItems).Except(itemIDsChosen).OrderBy(o => Random.value).First();
+    }
+
     public int GetRandomWeightedIndex(float[] weights, User user, List<int> itemIDsChosen)
     {
         // Sum of all the weights
@@ -507,7 +512,7 @@ public class GameStateInterface : NetworkBehaviour
         {
             Debug.LogWarning("Weights equal 0");
             LogWeightSelectionError(weights, user, itemIDsChosen);
-            return Enumerable.Range(0, weights.Length).Except(itemIDsChosen).OrderBy(o => Random.value).First();
+            return GetRandomUnchosenIndex(weights.Length, itemIDsChosen);
         }
 
         float sumOfWeights = 0;
@@ -530,7 +535,7 @@ public class GameStateInterface : NetworkBehaviour
 
         Debug.LogWarning("Item not chosen!");
         LogWeightSelectionError(weights, user, itemIDsChosen);
-        return Enumerable.Range(0, weights.Length).Except(itemIDsChosen).OrderBy(o => Random.value).First();
+        return GetRandomUnchosenIndex(weights.Length, itemIDsChosen);
     }
 
     public List<int> GetRanksToAggregate(List<int> rankOrder, int currentRankIndex)
